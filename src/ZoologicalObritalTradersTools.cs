@@ -101,12 +101,9 @@ namespace ZoologicalOrbitalTraders
 						}
 						else animalsNotSpawned.Add(pkd); // Human
 					}
-					catch (Exception e)
+					catch (Exception)
 					{
 						Log.Error("There was an error trying to spawn " + pkd + "! (Continuing if possible)");
-						// Rethrowing stops the whole loop at the first failing kind, so later
-						// kinds are never tried despite the message.
-						throw e;
 					}
 				}
 
