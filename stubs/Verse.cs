@@ -178,13 +178,6 @@ namespace Verse
 	{
 		public int x, y, z;
 
-		public IntVec3(int x, int y, int z)
-		{
-			this.x = x;
-			this.y = y;
-			this.z = z;
-		}
-
 		public override string ToString() => "(" + x + ", " + y + ", " + z + ")";
 	}
 
@@ -253,7 +246,7 @@ namespace Verse
 				Kind("WarBeast", new RaceProperties(), new FactionDef { defName = "Raiders", hostileToPlayer = true }) });
 			Find.CurrentMap = new Map();
 			foreach (PawnKindDef kind in DefDatabase<PawnKindDef>.AllDefs.Take(2))
-				GenSpawn.Spawn(PawnGenerator.GeneratePawn(kind, FactionUtility.DefaultFactionFrom(kind.defaultFactionType)), new IntVec3(1, 0, 1), Find.CurrentMap);
+				GenSpawn.Spawn(PawnGenerator.GeneratePawn(kind, FactionUtility.DefaultFactionFrom(kind.defaultFactionType)), new IntVec3 { x = 1, z = 1 }, Find.CurrentMap);
 		}
 	}
 
