@@ -41,10 +41,9 @@ namespace Verse
 	{
 		public static string ConfigFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "HostGame", "Config");
 
-		public ModContentPack Content;
 		ModSettings settings;
 
-		protected Mod(ModContentPack content) { Content = content; }
+		protected Mod(ModContentPack content) { }
 
 		string SettingsFile => Path.Combine(ConfigFolder, "Mod_" + GetType().Name + ".xml");
 
@@ -299,14 +298,9 @@ namespace Verse
 
 	public class DebugTool
 	{
-		public string label;
 		public Action clickAction;
 
-		public DebugTool(string label, Action clickAction)
-		{
-			this.label = label;
-			this.clickAction = clickAction;
-		}
+		public DebugTool(string label, Action clickAction) { this.clickAction = clickAction; }
 	}
 
 	public static class DebugTools
