@@ -136,6 +136,7 @@ namespace ZoologicalOrbitalTraders
 		{
 			if (map is not null)
 			{
+				if (tamer is null) { Log.Error("You can't tame everything on a map, when you have no free colonist to tame it!"); return; }
 				int animalTameCountTotal = 0;
 
 				Log.Message("Number of currently spawned Pawns on map: " + map.mapPawns.AllPawnsSpawnedCount);
