@@ -29,8 +29,7 @@ namespace ZoologicalOrbitalTraders
 				// Stock is generated only after the ship joins the map's manager.
 				tradeShip.GenerateThings();
 
-				LetterStack letter = Find.LetterStack;
-				letter.ReceiveLetter(letterTitle, letterBody, LetterDefOf.PositiveEvent);
+				Find.LetterStack.ReceiveLetter(letterTitle, letterBody, LetterDefOf.PositiveEvent);
 			}
 			else Log.Error("You can't spawn a ship outside of a game/map!");
 		}
@@ -84,7 +83,7 @@ namespace ZoologicalOrbitalTraders
 									{
 										Pawn pawn = PawnGenerator.GeneratePawn(pkd, faction);
 										pawn.gender = (Gender)i;
-										Pawn spawnedPawn = (Pawn)GenSpawn.Spawn(pawn, loc, map);
+										GenSpawn.Spawn(pawn, loc, map);
 										animalCount += 1;
 										animalsSpawned.Add(pawn);
 									}
@@ -92,7 +91,7 @@ namespace ZoologicalOrbitalTraders
 								else // Spawn genderless things
 								{
 									Pawn pawn = PawnGenerator.GeneratePawn(pkd, faction);
-									Pawn spawnedPawn = (Pawn)GenSpawn.Spawn(pawn, loc, map);
+									GenSpawn.Spawn(pawn, loc, map);
 									animalCount += 1;
 									animalsSpawned.Add(pawn);
 								}
