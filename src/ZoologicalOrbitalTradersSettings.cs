@@ -67,11 +67,11 @@ namespace ZoologicalOrbitalTraders
 				considerLetsTrade = !considerLetsTrade; // Change mode
 
 				// check if current value is also a preset, and adjust it instead of directly multiplying (which will leave it at a non-preset value most of the time)
-				int valueIsPreset = Array.IndexOf((considerLetsTrade) ? arrayCommonalityVanilla : arrayCommonalityLetsTrade, zoologicalOrbitalTrader_commonality);
+				int presetIndex = Array.IndexOf((considerLetsTrade) ? arrayCommonalityVanilla : arrayCommonalityLetsTrade, zoologicalOrbitalTrader_commonality);
 				// Index 0 (zero) falls to the multiply branch, which still yields 0. A non-preset
 				// value is scaled, e.g. 3.5 vanilla becomes 35.
-				if (0 < valueIsPreset && valueIsPreset < commonalityPresets)
-					zoologicalOrbitalTrader_commonality = ((considerLetsTrade) ? arrayCommonalityLetsTrade : arrayCommonalityVanilla)[valueIsPreset];
+				if (0 < presetIndex && presetIndex < commonalityPresets)
+					zoologicalOrbitalTrader_commonality = ((considerLetsTrade) ? arrayCommonalityLetsTrade : arrayCommonalityVanilla)[presetIndex];
 				else zoologicalOrbitalTrader_commonality = (zoologicalOrbitalTrader_commonality*((considerLetsTrade)?10:0.1f));
 
 				UpdateDisplayValues(); // Update numbers shown
@@ -167,8 +167,8 @@ namespace ZoologicalOrbitalTraders
 					else Log.Error("You can't spawn a ship outside of a game/map!");
 				}
 
-				Rect debugTool1 = new Rect(debugPos[0], debugPos[1] + debugPos[3]*2, debugPos[2], debugPos[3]);
-				if (Widgets.ButtonText(debugTool1, "Tool: Spawn all animals"))
+				Rect debugSpawnAllAnimals = new Rect(debugPos[0], debugPos[1] + debugPos[3]*2, debugPos[2], debugPos[3]);
+				if (Widgets.ButtonText(debugSpawnAllAnimals, "Tool: Spawn all animals"))
 				{
 					if (Find.CurrentMap is not null)
 					{
@@ -178,8 +178,8 @@ namespace ZoologicalOrbitalTraders
 					else Log.Error("This debug tool cannot be equiped outside of a game/map!");
 				}
 
-				Rect debugTool2 = new Rect(debugPos[0], debugPos[1] + debugPos[3]*3, debugPos[2], debugPos[3]);
-				if (Widgets.ButtonText(debugTool2, "Tame everything on map"))
+				Rect debugTameEverything = new Rect(debugPos[0], debugPos[1] + debugPos[3]*3, debugPos[2], debugPos[3]);
+				if (Widgets.ButtonText(debugTameEverything, "Tame everything on map"))
 				{
 					if (Find.CurrentMap != null)
 					{
