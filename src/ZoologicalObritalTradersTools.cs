@@ -140,11 +140,11 @@ namespace ZoologicalOrbitalTraders
 
 				Log.Message("Number of currently spawned Pawns on map: " + map.mapPawns.AllPawnsSpawnedCount);
 				// Copied because recruiting changes pawn factions while the loop runs.
-				List<Pawn> everyAnimalOnMap = map.mapPawns.AllPawnsSpawned.ListFullCopy();
+				List<Pawn> everyPawnOnMap = map.mapPawns.AllPawnsSpawned.ListFullCopy();
 
 				List<Pawn> notTameableThings = new List<Pawn>();
 
-				foreach (Pawn pawn in everyAnimalOnMap)
+				foreach (Pawn pawn in everyPawnOnMap)
 				{
 					if (TameUtility.CanTame(pawn))
 					{
